@@ -101,7 +101,7 @@ namespace Gra2Eepic
                     if (Strings.Mid(arg[i], 1, 1) != "-")
                     {
                         t = arg[i];
-                        CurrentPath = Path.GetDirectoryName(t) + @"\";
+                        CurrentPath = Path.GetDirectoryName(Path.GetFullPath(t)) + @"\";
                     }
                     else if ((Strings.Mid(arg[i], 1, 2) ?? "") == (@"-o" ?? ""))
                     {
