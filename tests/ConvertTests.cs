@@ -46,9 +46,9 @@ namespace Gra2Eepic.Tests
             Directory.Delete(dir, true);
         }
 
-        string Gra(string body, string header = "%Ngraph GRAF", string name = "a.gra")
+        string Gra(string body, string header = "%Ngraph GRAF")
         {
-            string path = Path.Combine(dir, name);
+            string path = Path.Combine(dir, "a.gra");
             File.WriteAllText(path, header + "\n%Creator: test\n" + body + "\n");
             return path;
         }
