@@ -899,6 +899,7 @@ namespace Gra2Eepic
                 s = s + "(" + fno(vx[2] + cox) + "," + fno(0 - vy[2] - coy) + ")";
                 tw.WriteLine(s);
                 tw.WriteLine(@"\outlinedshading");
+                modeLine = false;
             }
         }
 

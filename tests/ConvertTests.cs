@@ -181,8 +181,7 @@ namespace Gra2Eepic.Tests
         public void ArrowsAfterLegendArrow()
         {
             string tex = Drop("A,5,0,20,0,0,0\n%0,-1,Legend(Arrow)\nL,4,0,0,600,0\nT,2,560,-20,\nT,2,600,0,\nT,2,560,20,\n%0,-1,Legend(String)\nL,4,0,100,200,100");
-            Assert.Contains("%0,-1,Legend(Arrow)\n% lines\n\\thinlines\n\\path(0,0)(573,0)\n\\shadingwithoutoutline\n\\blacken\\path(560,20)(600,0)(560,-20)(573,0)(560,20)\n\\outlinedshading\n", tex);
-            Assert.Contains("%0,-1,Legend(String)\n% lines\n\\path(0,-100)(200,-100)\n", tex);
+            Assert.Contains("%0,-1,Legend(Arrow)\n% lines\n\\thinlines\n\\path(0,0)(573,0)\n\\shadingwithoutoutline\n\\blacken\\path(560,20)(600,0)(560,-20)(573,0)(560,20)\n\\outlinedshading\n%0,-1,Legend(String)\n% lines\n\\path(0,-100)(200,-100)\n", tex);
         }
 
         [Theory]
