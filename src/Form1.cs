@@ -135,7 +135,8 @@ namespace Gra2Eepic
 
                         if (!no)
                         {
-                            break;
+                            no = true;
+                            continue;
                         }
 
                         rscale = (float)(Conversion.Val(aa) / 100.0);

@@ -98,7 +98,7 @@ namespace Gra2Eepic.Tests
         [InlineData("{0} -150", "a.tex", "100")]
         [InlineData("{0} -3", "a.tex", "5")]
         [InlineData("{0} -dotdashed -20", "a.tex", "20")]
-        [InlineData("{0} -abc -20", "a.tex", "100")]
+        [InlineData("-abc {0} -20", "a.tex", "20")]
         public void CommandLineOptions(string args, string tex, string scale)
         {
             using (var p = Start(string.Format(args, "\"" + Gra(Line) + "\"")))
