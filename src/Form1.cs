@@ -180,7 +180,15 @@ namespace Gra2Eepic
             aa = ProgramPath + "GraE.tmp";
             tr = new StreamReader(s, System.Text.Encoding.Default);
             tw = new StreamWriter(aa, false, System.Text.Encoding.Default);
-            DoIt();
+            try
+            {
+                DoIt();
+            }
+            finally
+            {
+                tw.Close();
+                tr.Close();
+            }
         }
 
         private void Form1_DragEnter(object sender, DragEventArgs e)
