@@ -244,7 +244,7 @@ namespace Gra2Eepic
         private int fntr(int s, float t)
         {
             int fntrRet = default;
-            fntrRet = (int)Math.Round(s * t + 0.5d);
+            fntrRet = (int)Math.Floor(s * t + 0.5d);
             return fntrRet;
         }
 

@@ -114,8 +114,8 @@ namespace Gra2Eepic.Tests
         {
             string tex = Drop(Line, 25);
             Assert.Contains("% Reduction scale = 25%\n", tex);
-            Assert.Contains("\\begin{picture}(501,501)(250,-1001)\n", tex);
-            Assert.Contains("% lines\n\\path(250,-500)(751,-1001)\n", tex);
+            Assert.Contains("\\begin{picture}(500,500)(250,-1000)\n", tex);
+            Assert.Contains("% lines\n\\path(250,-500)(750,-1000)\n", tex);
             using (var form = new DropForm())
             {
                 Assert.Equal(DragDropEffects.Copy, form.Enter("x.GRA"));
