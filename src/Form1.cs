@@ -75,10 +75,10 @@ namespace Gra2Eepic
         private void Form1_Load(object sender, EventArgs e)
         {
             string[] arg = Environment.GetCommandLineArgs();
-            ToolTip1.SetToolTip(Label1, "Version: 1.3.2; Stardate: [-27]1125.72");
-            ToolTip1.SetToolTip(Label2, "Version: 1.3.2; Stardate: [-27]1125.72");
-            ToolTip1.SetToolTip(NumericUpDown1, "Version: 1.3.2; Stardate: [-27]1125.72");
-            ToolTip1.SetToolTip(CheckBox1, "Version: 1.3.2; Stardate: [-27]1125.72");
+            ToolTip1.SetToolTip(Label1, "Version: " + OrdinaryV + "; Stardate: " + Stardate);
+            ToolTip1.SetToolTip(Label2, "Version: " + OrdinaryV + "; Stardate: " + Stardate);
+            ToolTip1.SetToolTip(NumericUpDown1, "Version: " + OrdinaryV + "; Stardate: " + Stardate);
+            ToolTip1.SetToolTip(CheckBox1, "Version: " + OrdinaryV + "; Stardate: " + Stardate);
             ProgramPath = System.IO.Directory.GetCurrentDirectory() + @"\";
             CurrentPath = ProgramPath;
             int i, j;
@@ -319,8 +319,8 @@ namespace Gra2Eepic
             s = ProgramPath + "GraE.tmp";
             tr = new StreamReader(s, System.Text.Encoding.Default);
             tw = new StreamWriter(LaTeXFile, false, System.Text.Encoding.Default);
-            tw.WriteLine(@"% Output of Gra2Eepic [VB2010 Version 1.3.2]");
-            tw.WriteLine(@"%    at " + DateAndTime.TimeString + " on " + DateAndTime.DateString + ". VersionDate = [-27]1125.72.");
+            tw.WriteLine(@"% Output of Gra2Eepic [VB2010 Version " + OrdinaryV + "]");
+            tw.WriteLine(@"%    at " + DateAndTime.TimeString + " on " + DateAndTime.DateString + ". VersionDate = " + Stardate + ".");
             tw.WriteLine(@"% Reduction scale = " + Conversions.ToString((int)Math.Round(rscale * 100.0d)) + "%");
             tw.WriteLine(@"% horizontal:" + Conversions.ToString((xmax - xmin) / 100.0d) + "mm");
             tw.WriteLine(@"% vertical:" + Conversions.ToString((ymax - ymin) / 100.0d) + "mm");
