@@ -103,7 +103,7 @@ namespace Gra2Eepic
                         t = arg[i];
                         CurrentPath = Path.GetDirectoryName(Path.GetFullPath(t)) + @"\";
                     }
-                    else if ((Strings.Mid(arg[i], 1, 2) ?? "") == (@"-o" ?? ""))
+                    else if (Strings.Mid(arg[i], 1, 2) == @"-o")
                     {
                         if (Strings.Len(arg[i]) == 2)
                         {
@@ -115,7 +115,7 @@ namespace Gra2Eepic
                             LaTeXFile = Strings.Mid(arg[i], 3);
                         }
                     }
-                    else if ((arg[i] ?? "") == ("-dotdashed" ?? ""))
+                    else if (arg[i] == "-dotdashed")
                     {
                         dotdash = true;
                     }
@@ -152,11 +152,11 @@ namespace Gra2Eepic
                     }
                 }
 
-                if ((LaTeXFile ?? "") == (@"" ?? ""))
+                if (LaTeXFile == "")
                 {
                     LaTeXFile = CurrentPath + Path.GetFileNameWithoutExtension(t) + ".tex";
                 }
-                else if ((Path.GetDirectoryName(LaTeXFile) ?? "") == (@"" ?? ""))
+                else if ((Path.GetDirectoryName(LaTeXFile) ?? "") == "")
                 {
                     LaTeXFile = CurrentPath + LaTeXFile;
                 }
@@ -196,7 +196,7 @@ namespace Gra2Eepic
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
                 object fs = e.Data.GetData(DataFormats.FileDrop);
-                if ((Strings.LCase(Path.GetExtension(Conversions.ToString(((Array)fs).GetValue(0)))) ?? "") == (".gra" ?? ""))
+                if (Strings.LCase(Path.GetExtension(Conversions.ToString(((Array)fs).GetValue(0)))) == ".gra")
                 {
                     e.Effect = DragDropEffects.Copy;
                 }
@@ -290,11 +290,11 @@ namespace Gra2Eepic
             MonoChrome = true;
             ExtraFont = false;
             s = tr.ReadLine();
-            if ((Strings.Mid(s, 2, 15) ?? "") == ("Ngraph GRA file" ?? ""))
+            if (Strings.Mid(s, 2, 15) == "Ngraph GRA file")
             {
                 NewN = false;
             }
-            else if ((s ?? "") == ("%Ngraph GRAF" ?? ""))
+            else if (s == "%Ngraph GRAF")
             {
                 NewN = true;
             }
@@ -352,7 +352,7 @@ namespace Gra2Eepic
             string t = default, a = default;
             int j, index, h;
             t = Strings.Left(s, 1);
-            if (!NewN || NewN && ((t ?? "") != ("F" ?? "")) && ((t ?? "") != ("S" ?? "")) && ((t ?? "") != ("K" ?? "")))
+            if (!NewN || NewN && t != "F" && t != "S" && t != "K")
             {
                 if (NewN)
                 {
@@ -379,21 +379,21 @@ namespace Gra2Eepic
                 comstring = Strings.Mid(s, 2);
             }
 
-            if ((t ?? "") != ("T" ?? "") && modeTrace)
+            if (t != "T" && modeTrace)
             {
                 // End of a trace sequence
                 modeTrace = false;
                 DDPat(lastxs, lastys, lastxe, lastye, 1);
             }
 
-            if ((t ?? "") != ("L" ?? "") && modeLine)
+            if (t != "L" && modeLine)
             {
                 // End of a lines sequence
                 modeLine = false;
                 DDPat(lastxs, lastys, lastxe, lastye, 1);
             }
 
-            switch (t ?? "")
+            switch (t)
             {
                 case "V":
                     {
@@ -617,7 +617,7 @@ namespace Gra2Eepic
                     }
                 }
 
-                if ((b ?? "") == ("[" ?? ""))
+                if (b == "[")
                 {
                     b = "Solid Line";
                 }
@@ -1811,14 +1811,14 @@ namespace Gra2Eepic
             for (i = 1; i <= loopTo; i++)
             {
                 s = Strings.Mid(comstring, i, 1);
-                if (headspace && (s ?? "") != (@" " ?? ""))
+                if (headspace && s != @" ")
                 {
                     headspace = false;
                 }
 
                 if (chrtype != 4)
                 {
-                    switch (s ?? "")
+                    switch (s)
                     {
                         case @"\":
                             {
@@ -1829,7 +1829,7 @@ namespace Gra2Eepic
                                 else
                                 {
                                     ss = Strings.Mid(comstring, i + 1, 1);
-                                    switch (ss ?? "")
+                                    switch (ss)
                                     {
                                         case @"b":
                                             {
@@ -1918,7 +1918,7 @@ namespace Gra2Eepic
                         else
                         {
                             ss = Strings.Mid(comstring, i + 1, 1);
-                            switch (ss ?? "")
+                            switch (ss)
                             {
                                 case @"\":
                                     {
@@ -1983,7 +1983,7 @@ namespace Gra2Eepic
         private string LTXstrR(string s)
         {
             string b;
-            switch (s ?? "")
+            switch (s)
             {
                 case @"^":     // U+005E 'CIRCUMFLEX ACCENT'
                     {
@@ -2090,7 +2090,7 @@ namespace Gra2Eepic
         private string LTXstrS(string s)
         {
             string b;
-            switch (s ?? "")
+            switch (s)
             {
                 case @"_":     // U+005F '_'
                     {
