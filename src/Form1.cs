@@ -95,8 +95,7 @@ namespace Gra2Eepic
                 no = true;
                 LaTeXFile = "";
                 t = "";
-                var loopTo = Information.UBound(arg, 1);
-                for (i = 1; i <= loopTo; i++)
+                for (i = 1; i <= Information.UBound(arg, 1); i++)
                 {
                     if (Strings.Mid(arg[i], 1, 1) != "-")
                     {
@@ -122,8 +121,7 @@ namespace Gra2Eepic
                     else
                     {
                         aa = Strings.Mid(arg[i], 2);
-                        var loopTo1 = Strings.Len(aa);
-                        for (j = 1; j <= loopTo1; j++)
+                        for (j = 1; j <= Strings.Len(aa); j++)
                         {
                             ch = Strings.Mid(aa, j, 1);
                             if (Strings.AscW(ch) < 48 | Strings.AscW(ch) > 57)
@@ -236,16 +234,12 @@ namespace Gra2Eepic
 
         private string fno(int s)
         {
-            string fnoRet = default;
-            fnoRet = Strings.Trim(Conversions.ToString(s));
-            return fnoRet;
+            return Strings.Trim(Conversions.ToString(s));
         }
 
         private int fntr(int s, float t)
         {
-            int fntrRet = default;
-            fntrRet = (int)Math.Floor(s * t + 0.5d);
-            return fntrRet;
+            return (int)Math.Floor(s * t + 0.5d);
         }
 
         private void NumericUpDown1_ValueChanged(object sender, EventArgs e)
@@ -365,8 +359,7 @@ namespace Gra2Eepic
                 item = (int)Math.Round(Conversion.Val(a));
                 if (item > 0)
                 {
-                    var loopTo = item;
-                    for (h = 1; h <= loopTo; h++)
+                    for (h = 1; h <= item; h++)
                     {
                         index = Strings.InStr(j + 1, s, ",");
                         no[h] = (int)Math.Round(Conversion.Val(Strings.Mid(s, j + 1, index - j + 1)));
@@ -588,8 +581,7 @@ namespace Gra2Eepic
                     ddlast = 4;
                 }
 
-                var loopTo = ddlast;
-                for (i = 1; i <= loopTo; i++)
+                for (i = 1; i <= ddlast; i++)
                 {
                     dd[i] = (int)Math.Round(ddOld[ltype, i] * rscale);
                     ddo[i] = dd[i];
@@ -601,8 +593,7 @@ namespace Gra2Eepic
             {
                 b = "[";
                 ddlast = no[1];
-                var loopTo1 = ddlast;
-                for (i = 1; i <= loopTo1; i++)
+                for (i = 1; i <= ddlast; i++)
                 {
                     dd[i] = (int)Math.Round(no[5 + i] * rscale);
                     ddo[i] = dd[i];
@@ -1131,8 +1122,7 @@ namespace Gra2Eepic
                         }
 
                         tk = Math.Abs(arad - eang) / n;
-                        var loopTo = n;
-                        for (i = 0; i <= loopTo; i++)
+                        for (i = 0; i <= n; i++)
                         {
                             ang = eang + tk * i;
                             dx = (float)(no[3] * Math.Cos(ang));
@@ -1257,8 +1247,7 @@ namespace Gra2Eepic
                     }
 
                     tk = Math.Abs(arad - eang) / n;
-                    var loopTo1 = n;
-                    for (i = 0; i <= loopTo1; i++)
+                    for (i = 0; i <= n; i++)
                     {
                         ang = eang + tk * i;
                         dx = (float)(no[3] * Math.Cos(ang));
@@ -1330,8 +1319,7 @@ namespace Gra2Eepic
             int i;
             string s;
             int r0, cx0;
-            var loopTo = (int)Math.Round(no[1] * 2.0d);
-            for (i = 1; i <= loopTo; i++)
+            for (i = 1; i <= 2 * no[1]; i++)
                 no[i + 2] = fntr(no[i + 2], rscale);
             tw.WriteLine(@"% polygons");
             if (no[2] != 0 || ltype == 0)
@@ -1354,8 +1342,7 @@ namespace Gra2Eepic
                     s = @"\path";
                 }
 
-                var loopTo1 = no[1];
-                for (i = 1; i <= loopTo1; i++)
+                for (i = 1; i <= no[1]; i++)
                 {
                     s = s + "(" + fno(no[2 * i + 1] + cox) + "," + fno(0 - no[2 * i + 2] - coy) + ")";
                     MaxMin(no[2 * i + 1] + cox, 0 - no[2 * i + 2] - coy);
@@ -1376,8 +1363,7 @@ namespace Gra2Eepic
                 r0 = no[3] + cox;
                 cx0 = 0 - no[4] - coy;
                 MaxMin(r0, cx0);
-                var loopTo2 = no[1];
-                for (i = 2; i <= loopTo2; i++)
+                for (i = 2; i <= no[1]; i++)
                 {
                     DDPat(r0, cx0, no[2 * i + 1] + cox, 0 - no[2 * i + 2] - coy, 0);
                     DDPat(r0, cx0, no[2 * i + 1] + cox, 0 - no[2 * i + 2] - coy, 2);
@@ -1546,8 +1532,7 @@ namespace Gra2Eepic
             if (idd > ddlast)
             {
                 idd = 1;
-                var loopTo = ddlast;
-                for (i = 1; i <= loopTo; i++)
+                for (i = 1; i <= ddlast; i++)
                     dd[i] = ddo[i];
             }
         }
@@ -1807,8 +1792,7 @@ namespace Gra2Eepic
             int i;
             string s, ss;
             string aa;
-            var loopTo = Strings.Len(comstring);
-            for (i = 1; i <= loopTo; i++)
+            for (i = 1; i <= Strings.Len(comstring); i++)
             {
                 s = Strings.Mid(comstring, i, 1);
                 if (headspace && s != @" ")
