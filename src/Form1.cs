@@ -1127,16 +1127,16 @@ namespace Gra2Eepic
                             ang = eang + tk * i;
                             dx = (float)(no[3] * Math.Cos(ang));
                             dy = (float)(no[3] * Math.Sin(ang));
-                            MaxMin((int)Math.Round((double)(no[1] + cox + dx)), (int)Math.Round((double)(0 - no[2] - coy - dy)));
+                            MaxMin((int)Math.Round(no[1] + cox + dx), (int)Math.Round(0 - no[2] - coy - dy));
                             if (no[7] != 0 || ltype == 0)
                             {
                                 if (i == 0)
                                 {
-                                    list = "(" + fno((int)Math.Round((double)(no[1] + cox + dx))) + "," + fno((int)Math.Round((double)(0 - no[2] - coy - dy))) + ")";
+                                    list = "(" + fno((int)Math.Round(no[1] + cox + dx)) + "," + fno((int)Math.Round(0 - no[2] - coy - dy)) + ")";
                                 }
 
-                                s = s + "(" + fno((int)Math.Round((double)(no[1] + cox + dx))) + "," + fno((int)Math.Round((double)(0 - no[2] - coy - dy))) + ")";
-                                if ((double)(int)Math.Round(((float)(i + 1) / 5.0d)) * 5.0d == i + 1)
+                                s = s + "(" + fno((int)Math.Round(no[1] + cox + dx)) + "," + fno((int)Math.Round(0 - no[2] - coy - dy)) + ")";
+                                if ((int)Math.Round((i + 1) / 5.0d) * 5.0d == i + 1)
                                 {
                                     s = s + "\r\n";
                                 }
@@ -1148,13 +1148,13 @@ namespace Gra2Eepic
                                     // 破線orドット形式であった場合には分割されてきた開始位置と終了位置とがDDPatに渡される。
                                     if (i != 0)
                                     {
-                                        DDPat(r0, cx0, (int)Math.Round((double)(no[1] + cox + dx)), (int)Math.Round((double)(0 - no[2] - coy - dy)), 0);
+                                        DDPat(r0, cx0, (int)Math.Round(no[1] + cox + dx), (int)Math.Round(0 - no[2] - coy - dy), 0);
                                     }
 
                                     if (i != n)
                                     {
-                                        r0 = (int)Math.Round((double)(no[1] + cox + dx));
-                                        cx0 = (int)Math.Round((double)(0 - no[2] - coy - dy));
+                                        r0 = (int)Math.Round(no[1] + cox + dx);
+                                        cx0 = (int)Math.Round(0 - no[2] - coy - dy);
                                     }
                                 }
                             }
@@ -1252,16 +1252,16 @@ namespace Gra2Eepic
                         ang = eang + tk * i;
                         dx = (float)(no[3] * Math.Cos(ang));
                         dy = (float)(no[4] * Math.Sin(ang));
-                        MaxMin((int)Math.Round((double)(no[1] + cox + dx)), (int)Math.Round((double)(0 - no[2] - coy - dy)));
+                        MaxMin((int)Math.Round(no[1] + cox + dx), (int)Math.Round(0 - no[2] - coy - dy));
                         if (no[7] != 0 || no[7] == 0 & ltype == 0)
                         {
                             if (i == 0)
                             {
-                                list = "(" + fno((int)Math.Round((double)(no[1] + cox + dx))) + "," + fno((int)Math.Round((double)(0 - no[2] - coy - dy))) + ")";
+                                list = "(" + fno((int)Math.Round(no[1] + cox + dx)) + "," + fno((int)Math.Round(0 - no[2] - coy - dy)) + ")";
                             }
 
-                            s = s + "(" + fno((int)Math.Round((double)(no[1] + cox + dx))) + "," + fno((int)Math.Round((double)(0 - no[2] - coy - dy))) + ")";
-                            if ((double)(int)Math.Round(((float)(i + 1) / 5.0d)) * 5.0d == i + 1)
+                            s = s + "(" + fno((int)Math.Round(no[1] + cox + dx)) + "," + fno((int)Math.Round(0 - no[2] - coy - dy)) + ")";
+                            if ((int)Math.Round((i + 1) / 5.0d) * 5.0d == i + 1)
                             {
                                 s = s + "\r\n";
                             }
@@ -1273,13 +1273,13 @@ namespace Gra2Eepic
                                 // 破線orドット形式であった場合には分割されてきた開始位置と終了位置とがDDPatに渡される。
                                 if (i != 0)
                                 {
-                                    DDPat(r0, cx0, (int)Math.Round((double)(no[1] + cox + dx)), (int)Math.Round((double)(0 - no[2] - coy - dy)), 0);
+                                    DDPat(r0, cx0, (int)Math.Round(no[1] + cox + dx), (int)Math.Round(0 - no[2] - coy - dy), 0);
                                 }
 
                                 if (i != n)
                                 {
-                                    r0 = (int)Math.Round((double)(no[1] + cox + dx));
-                                    cx0 = (int)Math.Round((double)(0 - no[2] - coy - dy));
+                                    r0 = (int)Math.Round(no[1] + cox + dx);
+                                    cx0 = (int)Math.Round(0 - no[2] - coy - dy);
                                 }
                             }
                         }
@@ -1387,7 +1387,7 @@ namespace Gra2Eepic
             while (i <= 2);
             tw.WriteLine(@"\shadingwithoutoutline");
             string s;
-            s = @"\put(" + fno(no[1] + cox) + "," + fno(0 - no[2] - coy) + @"){\circle*{" + Conversions.ToString(20) + "}}";
+            s = @"\put(" + fno(no[1] + cox) + "," + fno(0 - no[2] - coy) + @"){\circle*{20}}";
             tw.WriteLine(s);
             tw.WriteLine(@"\outlinedshading");
             MaxMin(no[1] + cox, 0 - no[2] - coy);
@@ -1405,7 +1405,7 @@ namespace Gra2Eepic
                 {
                     if (sl <= dd[idd])
                     {
-                        if ((double)(int)Math.Round(idd / 2.0d) * 2.0d != idd)
+                        if ((int)Math.Round(idd / 2.0d) * 2.0d != idd)
                         {
                             s = "(" + fno(xs) + "," + fno(ys) + ")(" + fno(xe) + "," + fno(ye) + ")";
                             if (!ddcont)
@@ -1434,7 +1434,7 @@ namespace Gra2Eepic
                     {
                         x = (int)Math.Round((float)(((sl - dd[idd]) * xs + dd[idd] * xe) / sl));
                         y = (int)Math.Round((float)(((sl - dd[idd]) * ys + dd[idd] * ye) / sl));
-                        if ((double)(int)Math.Round(idd / 2.0d) * 2.0d != idd)
+                        if ((int)Math.Round(idd / 2.0d) * 2.0d != idd)
                         {
                             s = "(" + fno(xs) + "," + fno(ys) + ")(" + fno(x) + "," + fno(y) + ")";
                             if (!ddcont)
@@ -1458,12 +1458,12 @@ namespace Gra2Eepic
             // adjust <> 0
             else if (adjust == 1)
             {
-                if ((double)(int)Math.Round(idd / 2.0d) * 2.0d != idd & dd[idd] != ddo[idd])
+                if ((int)Math.Round(idd / 2.0d) * 2.0d != idd & dd[idd] != ddo[idd])
                 {
                     return; // 連続する描画が始まらない。
                 }
 
-                if ((double)(int)Math.Round(idd / 2.0d) * 2.0d == idd & ddo[idd] - dd[idd] < 2.0d * thickness)
+                if ((int)Math.Round(idd / 2.0d) * 2.0d == idd & ddo[idd] - dd[idd] < 2.0d * thickness)
                 {
                     // 短すぎると判断すれば、描かない
                     tw.WriteLine("(" + fno(xe) + "," + fno(ye) + ")");
@@ -1486,13 +1486,13 @@ namespace Gra2Eepic
             else
             {
                 // 破線最後の一点を打つ時
-                if ((double)(int)Math.Round(idd / 2.0d) * 2.0d != idd & dd[idd] != ddo[idd])
+                if ((int)Math.Round(idd / 2.0d) * 2.0d != idd & dd[idd] != ddo[idd])
                 {
                     return; // 連続する描画が始まらない。
                 }
 
                 // 破線の最後の1点を打つに適するかどうか判定
-                if ((double)(int)Math.Round(idd / 2.0d) * 2.0d == idd)
+                if ((int)Math.Round(idd / 2.0d) * 2.0d == idd)
                 {
                     if (dd[idd] > ddo[idd] * 2.0d / 3.0d)
                     {
@@ -1729,7 +1729,7 @@ namespace Gra2Eepic
             s = @"% \put(" + fno(cx + cox) + "," + fno(0 - cy - coy) + @"){\begin{rotate}{" + Conversions.ToString(fontangle) + "} ";
             if (Vertical)
             {
-                aa = @"\put(" + fno((int)Math.Round((double)(cx + cox + vpos))) + "," + fno(0 - cy - coy) + "){";
+                aa = @"\put(" + fno((int)Math.Round(cx + cox + vpos)) + "," + fno(0 - cy - coy) + "){";
             }
             else
             {
@@ -1773,11 +1773,11 @@ namespace Gra2Eepic
             }
 
             tw.WriteLine(aa);
-            MaxMin((int)Math.Round((double)(cx + cox + vpos)), 0 - cy - coy);
+            MaxMin((int)Math.Round(cx + cox + vpos), 0 - cy - coy);
             if (!Vertical)
             {
-                MaxMin((int)Math.Round((double)(cx + cox + vpos + clx)), (int)Math.Round((double)(0 - cy - coy + cly)));
-                cx = (int)Math.Round((double)(cx + clx));
+                MaxMin((int)Math.Round(cx + cox + vpos + clx), (int)Math.Round(0 - cy - coy + cly));
+                cx = (int)Math.Round(cx + clx);
             }
             else
             {
