@@ -67,8 +67,8 @@ namespace Gra2Eepic
         public Form1()
         {
             Load += new EventHandler(Form1_Load);
-            this.DragDrop += new System.Windows.Forms.DragEventHandler(Form1_DragDrop);
-            this.DragEnter += new System.Windows.Forms.DragEventHandler(Form1_DragEnter);
+            DragDrop += new DragEventHandler(Form1_DragDrop);
+            DragEnter += new DragEventHandler(Form1_DragEnter);
             InitializeComponent();
         }
 
@@ -79,7 +79,7 @@ namespace Gra2Eepic
             ToolTip1.SetToolTip(Label2, "Version: " + OrdinaryV + "; Stardate: " + Stardate);
             ToolTip1.SetToolTip(NumericUpDown1, "Version: " + OrdinaryV + "; Stardate: " + Stardate);
             ToolTip1.SetToolTip(CheckBox1, "Version: " + OrdinaryV + "; Stardate: " + Stardate);
-            ProgramPath = System.IO.Directory.GetCurrentDirectory() + @"\";
+            ProgramPath = Directory.GetCurrentDirectory() + @"\";
             CurrentPath = ProgramPath;
             int i, j;
             string t, aa, ch;
