@@ -390,7 +390,7 @@ namespace Gra2Eepic
             {
                 case "V":
                     {
-                        Cripping();
+                        Clipping();
                         break;
                     }
 
@@ -534,7 +534,7 @@ namespace Gra2Eepic
             }
         }
 
-        private void Cripping()
+        private void Clipping()
         {
             cox = fntr(no[1], rscale);
             coy = fntr(no[2], rscale);
@@ -1003,12 +1003,12 @@ namespace Gra2Eepic
         {
             float arad, eang;
             int n, i;
-            int r0 = default;
+            int x0 = default;
             for (i = 1; i <= 3; i++)
                 no[i] = fntr(no[i], rscale);
             string s;
             float tk;
-            int cx0 = default;
+            int y0 = default;
             string list;
             float dx, dy, ang;
             if (!NewN)
@@ -1148,13 +1148,13 @@ namespace Gra2Eepic
                                     // 破線orドット形式であった場合には分割されてきた開始位置と終了位置とがDDPatに渡される。
                                     if (i != 0)
                                     {
-                                        DDPat(r0, cx0, (int)Math.Round(no[1] + cox + dx), (int)Math.Round(0 - no[2] - coy - dy), 0);
+                                        DDPat(x0, y0, (int)Math.Round(no[1] + cox + dx), (int)Math.Round(0 - no[2] - coy - dy), 0);
                                     }
 
                                     if (i != n)
                                     {
-                                        r0 = (int)Math.Round(no[1] + cox + dx);
-                                        cx0 = (int)Math.Round(0 - no[2] - coy - dy);
+                                        x0 = (int)Math.Round(no[1] + cox + dx);
+                                        y0 = (int)Math.Round(0 - no[2] - coy - dy);
                                     }
                                 }
                             }
@@ -1273,13 +1273,13 @@ namespace Gra2Eepic
                                 // 破線orドット形式であった場合には分割されてきた開始位置と終了位置とがDDPatに渡される。
                                 if (i != 0)
                                 {
-                                    DDPat(r0, cx0, (int)Math.Round(no[1] + cox + dx), (int)Math.Round(0 - no[2] - coy - dy), 0);
+                                    DDPat(x0, y0, (int)Math.Round(no[1] + cox + dx), (int)Math.Round(0 - no[2] - coy - dy), 0);
                                 }
 
                                 if (i != n)
                                 {
-                                    r0 = (int)Math.Round(no[1] + cox + dx);
-                                    cx0 = (int)Math.Round(0 - no[2] - coy - dy);
+                                    x0 = (int)Math.Round(no[1] + cox + dx);
+                                    y0 = (int)Math.Round(0 - no[2] - coy - dy);
                                 }
                             }
                         }
@@ -1318,7 +1318,7 @@ namespace Gra2Eepic
         {
             int i;
             string s;
-            int r0, cx0;
+            int x0, y0;
             for (i = 1; i <= 2 * no[1]; i++)
                 no[i + 2] = fntr(no[i + 2], rscale);
             tw.WriteLine(@"% polygons");
@@ -1360,15 +1360,15 @@ namespace Gra2Eepic
                 // no[2] = 0 And ltype <> 0
                 idd = ddlast;
                 DDPatClear();
-                r0 = no[3] + cox;
-                cx0 = 0 - no[4] - coy;
-                MaxMin(r0, cx0);
+                x0 = no[3] + cox;
+                y0 = 0 - no[4] - coy;
+                MaxMin(x0, y0);
                 for (i = 2; i <= no[1]; i++)
                 {
-                    DDPat(r0, cx0, no[2 * i + 1] + cox, 0 - no[2 * i + 2] - coy, 0);
-                    DDPat(r0, cx0, no[2 * i + 1] + cox, 0 - no[2 * i + 2] - coy, 2);
-                    r0 = no[2 * i + 1] + cox;
-                    cx0 = 0 - no[2 * i + 2] - coy;
+                    DDPat(x0, y0, no[2 * i + 1] + cox, 0 - no[2 * i + 2] - coy, 0);
+                    DDPat(x0, y0, no[2 * i + 1] + cox, 0 - no[2 * i + 2] - coy, 2);
+                    x0 = no[2 * i + 1] + cox;
+                    y0 = 0 - no[2 * i + 2] - coy;
                     MaxMin(no[2 * i + 1] + cox, 0 - no[2 * i + 2] - coy);
                 }
             }
