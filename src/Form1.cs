@@ -343,7 +343,7 @@ namespace Gra2Eepic
 
         private void Convert(string s)
         {
-            string t = default, a = default;
+            string t, a = default;
             int j, index, h;
             t = Strings.Left(s, 1);
             if (!NewN || NewN && t != "F" && t != "S" && t != "K")
