@@ -15,7 +15,7 @@ namespace Gra2Eepic.Tests
     {
         public void Drop(string file) { OnDragDrop(Args(file)); }
 
-        public DragDropEffects Enter(string file)
+        public DragDropEffects DragEffect(string file)
         {
             var e = Args(file);
             OnDragEnter(e);
@@ -118,8 +118,8 @@ namespace Gra2Eepic.Tests
             Assert.Contains("% lines\n\\path(250,-500)(750,-1000)\n", tex);
             using (var form = new DropForm())
             {
-                Assert.Equal(DragDropEffects.Copy, form.Enter("x.GRA"));
-                Assert.Equal(DragDropEffects.None, form.Enter("x.txt"));
+                Assert.Equal(DragDropEffects.Copy, form.DragEffect("x.GRA"));
+                Assert.Equal(DragDropEffects.None, form.DragEffect("x.txt"));
             }
         }
 
